@@ -20,7 +20,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Net;
 using System.ComponentModel;
-using Network;
+using static VALSANO.Network;
 using VALSANO.Utils;
 using System.Net.Http;
 using System.Windows.Forms;
@@ -33,11 +33,11 @@ namespace VALSANO.UI
     {
         public bool IsLoaded = false;
         public bool IsBusy = false;
-        private Network.Network network = null;
+        private Network network = null;
         private uint lastThreadExecutionState = 0;
         public JavaScript(HTMLForm creator, string appName = "", string appVersion = "") : base(creator)
         {
-            network = new Network.Network(appName, appVersion, this);
+            network = new Network(appName, appVersion, this);
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             ServicePointManager.DefaultConnectionLimit = 100;
@@ -650,6 +650,7 @@ namespace VALSANO.UI
                             pngBitmapEncoder.Frames.Add(frame);
                             pngBitmapEncoder.Save(stream);
                         }
+                        res = true;
                     }
                 }
             }
