@@ -67,6 +67,17 @@ namespace VALSANO.Tests
 		}
 	}
 
+	public abstract class AppTest
+	{
+		protected readonly App app;
+		protected readonly JavaScript js;
+		protected AppTest(App app)
+		{
+			this.app = app;
+			js = app.Bridge;
+		}
+	}
+
 	[CollectionDefinition("App")]
 	public class AppCollection : ICollectionFixture<App> { }
 }

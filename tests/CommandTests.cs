@@ -6,15 +6,9 @@ using Xunit;
 namespace VALSANO.Tests
 {
 	[Collection("App")]
-	public class CommandTests
+	public class CommandTests : AppTest
 	{
-		private readonly App app;
-		private readonly JavaScript js;
-		public CommandTests(App app)
-		{
-			this.app = app;
-			js = app.Bridge;
-		}
+		public CommandTests(App app) : base(app) { }
 
 		[Fact]
 		public void RunsCommandsDirectAndQueued()

@@ -6,15 +6,9 @@ using Xunit;
 namespace VALSANO.Tests
 {
 	[Collection("App")]
-	public class FileTests
+	public class FileTests : AppTest
 	{
-		private readonly App app;
-		private readonly JavaScript js;
-		public FileTests(App app)
-		{
-			this.app = app;
-			js = app.Bridge;
-		}
+		public FileTests(App app) : base(app) { }
 
 		[Fact]
 		public void WritesCopiesMovesAndDeletes()
@@ -84,6 +78,7 @@ namespace VALSANO.Tests
 			js.zipFile(dir + "/moved.txt");
 			js.unzipFileAsync(js.toJSON(new[] { dir + "/moved.txt.zip", dir + "/unzipped" }), "unzip");
 			js.cacheFilesAsync(js.toJSON(new[] { dir + "/one.txt", "queued.txt" }), "cache");
+			js.writeFileAsync("w", dir + "/written.txt");
 			js.deleteFilesAsync(js.toJSON(new[] { dir + "/one.txt" }), "delete");
 			Assert.Contains("\\\"cmd\\\":9", app.Page("onFileOperation("));
 			Assert.Contains("\\\"cmd\\\":11", app.Page("onFileOperation("));
@@ -91,6 +86,7 @@ namespace VALSANO.Tests
 			Assert.Equal("x", js.readFile(dir + "/unzipped/moved.txt"));
 			Assert.Equal("x", js.readFile(js.pathToCacheFolder("queued.txt")));
 			Assert.False(js.hasFile(dir + "/one.txt"));
+			Assert.Equal("w", js.readFile(dir + "/written.txt"));
 		}
 
 		[Fact]

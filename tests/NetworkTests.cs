@@ -10,17 +10,13 @@ namespace VALSANO.Tests
 {
 	// Against a server on this machine, which the program's API and IP settings point at.
 	[Collection("App")]
-	public class NetworkTests : IDisposable
+	public class NetworkTests : AppTest, IDisposable
 	{
-		private readonly App app;
-		private readonly JavaScript js;
 		private readonly HttpListener server = new HttpListener();
 		private readonly string address;
 
-		public NetworkTests(App app)
+		public NetworkTests(App app) : base(app)
 		{
-			this.app = app;
-			js = app.Bridge;
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			address = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";

@@ -5,13 +5,9 @@ using Xunit;
 namespace VALSANO.Tests
 {
 	[Collection("App")]
-	public class RuleTests
+	public class RuleTests : AppTest
 	{
-		private readonly App app;
-		public RuleTests(App app)
-		{
-			this.app = app;
-		}
+		public RuleTests(App app) : base(app) { }
 
 		[Fact]
 		public void MessageAnswersAndJSON()

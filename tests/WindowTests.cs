@@ -7,15 +7,9 @@ using Xunit;
 namespace VALSANO.Tests
 {
 	[Collection("App")]
-	public class WindowTests
+	public class WindowTests : AppTest
 	{
-		private readonly App app;
-		private readonly JavaScript js;
-		public WindowTests(App app)
-		{
-			this.app = app;
-			js = app.Bridge;
-		}
+		public WindowTests(App app) : base(app) { }
 		private static void WaitFor(System.Func<bool> condition)
 		{
 			for (int i = 0; i < 100 && !condition(); ++i)
