@@ -88,8 +88,8 @@ namespace VALSANO.UI
 		}
 		public string GetWindowsThemeName()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Themes");
-			return Path.GetFileNameWithoutExtension((key == null ? null : key.GetValue("CurrentTheme") as string) ?? "");
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Themes"))
+				return Path.GetFileNameWithoutExtension((key == null ? null : key.GetValue("CurrentTheme") as string) ?? "");
 		}
 		// Shows the page once it has loaded, unless started at login.
 		public void Reveal()

@@ -23,6 +23,7 @@ using System.ComponentModel;
 using static VALSANO.Network;
 using VALSANO.Utils;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace VALSANO.UI
@@ -120,11 +121,15 @@ namespace VALSANO.UI
         }
         public bool preventSleep(string reason)
         {
-            lastThreadExecutionState = Native.SetThreadExecutionState(
+            uint previousThreadExecutionState = Native.SetThreadExecutionState(
                 ExecutionState.ES_CONTINUOUS | ExecutionState.ES_SYSTEM_REQUIRED
                 );
+            if (lastThreadExecutionState == 0)
+            {
+                lastThreadExecutionState = previousThreadExecutionState;
+            }
 
-            return lastThreadExecutionState != 0;
+            return previousThreadExecutionState != 0;
         }
         public bool allowSleep()
         {
@@ -313,7 +318,7 @@ namespace VALSANO.UI
         }
         public string runCommand(string cmd, string args, bool elevated, float timeout, string data)
         {
-            string[] array = stringsFromJSON(args);
+            string[] array = stringsFromJSON(args).Select(arg => Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)$", @"$1$1")).ToArray();
             args = "\"" + string.Join("\" \"", array) + "\"";
             string response = "";
 
@@ -357,6 +362,10 @@ namespace VALSANO.UI
                 {
 
                 }
+            }
+            foreach (Process process in processes)
+            {
+                process.Dispose();
             }
             return res;
         }
@@ -617,7 +626,7 @@ namespace VALSANO.UI
             if (iconExtractor.Count > 0)
             {
                 Icon[] icons = Lib.IconUtil.Split(iconExtractor.GetIcon(0));//Looks for most apropiate size which will be scaled down anyway
-                int largestIconId = -1;
+                int largestIconId = 0;
                 int largestIconWidth = 0;
                 for (int i = 0; i < icons.Length; i++)
                 {
@@ -777,6 +786,7 @@ namespace VALSANO.UI
             RegistryKey subKey = baseKey.OpenSubKey(key);
 
             object tmp = subKey == null ? null : subKey.GetValue(property);
+            subKey?.Close();
             if (tmp == null)
             {
                 return "";
@@ -794,6 +804,7 @@ namespace VALSANO.UI
             if (subKey != null)
             {
                 subKey.SetValue(property, value);
+                subKey.Close();
             }
         }
         public void deleteRegistry(string path, string key, bool user = false)
@@ -803,6 +814,7 @@ namespace VALSANO.UI
             if (subKey != null)
             {
                 subKey.DeleteSubKeyTree(key);
+                subKey.Close();
             }
         }
         public void setURLEventsEnabled(bool mode)
