@@ -24,11 +24,10 @@ using static VALSANO.Network;
 using VALSANO.Utils;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
 
 namespace VALSANO.UI
 {
-    [System.Runtime.InteropServices.ComVisibleAttribute(true)]
+    [ComVisible(true)]
     [PermissionSet(SecurityAction.Demand, Name = "FullTrust")]
     public class JavaScript:Minion, IDelegate
     {
@@ -517,7 +516,7 @@ namespace VALSANO.UI
             {
                 path = "";
             }
-            return FileSystem.PathToApplicationTempFolder(path); ;
+            return FileSystem.PathToApplicationTempFolder(path);
         }
         public string pathToResFolder(string path)
         {
