@@ -167,7 +167,7 @@ namespace VALSANO.UI
         }
         public void busy(bool mode)
         {
-            if (mode != true && IsBusy != false || mode != false && IsBusy != true)
+            if (mode != IsBusy)
             {
                 Cursor.Current = mode ? Cursors.WaitCursor : Cursors.Default;
                 IsBusy = mode;
@@ -731,8 +731,7 @@ namespace VALSANO.UI
             }));
             for (int i = 0; i < files.Length; i++)
             {
-                string tmp = files[i];
-                tmp = tmp.Replace("\\", "/");
+                string tmp = files[i].Replace("\\", "/");
                 if(tmp[tmp.Length - 1] != '/')
                 {
                     tmp += "/";
@@ -863,18 +862,16 @@ namespace VALSANO.UI
     {
         public bool PerformActionForKeys(Keys key)
         {
-            if (key == Keys.Cancel || key == (Keys.Escape))
+            if (key == Keys.Cancel || key == Keys.Escape)
             {
-                foreach (var tmp in this.Items)
+                foreach (ToolStripMenuItem item in this.Items)
                 {
-                    ((ToolStripMenuItem)tmp).HideDropDown();
+                    item.HideDropDown();
                 }
             }
-            else if (key != ((Keys)(((Keys.LButton | Keys.ShiftKey) 
-                | Keys.Control))))
+            else if (key != (Keys.ControlKey | Keys.Control))
             {
-                if (key == ((Keys)(((Keys.RButton | Keys.ShiftKey) 
-                    | Keys.Alt))))
+                if (key == (Keys.Menu | Keys.Alt))
                 {
                     return true;
                 }
@@ -902,7 +899,7 @@ namespace VALSANO.UI
             if (item.Text.Length > 0)
             {
                 var shortcut = ((ToolStripMenuItem)item).ShortcutKeys;
-                if (shortcut != ((Keys)0) && key.Equals(shortcut))
+                if (shortcut != Keys.None && key.Equals(shortcut))
                 {
                     item.PerformClick();
                     res = true;
