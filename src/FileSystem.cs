@@ -263,7 +263,7 @@ namespace VALSANO
 				using (Process process = Process.Start(info))
 				{
 					Task<string> output = elevated ? Task.FromResult("") : process.StandardOutput.ReadToEndAsync();
-					if (timeout > 0 ? process.WaitForExit((int)(timeout * 1000)) : true)
+					if (timeout <= 0 || process.WaitForExit((int)(timeout * 1000)))
 					{
 						process.WaitForExit();
 						code = process.ExitCode;
