@@ -38,6 +38,9 @@ namespace VALSANO.Tests
 		{
 			using (Process sleep = Process.Start("sleep", "5"))
 			{
+				// The new process takes its name and path only once it has loaded sleep.
+				for (int i = 0; i < 100 && !js.isRunning("sleep").EndsWith("/sleep"); ++i)
+					System.Threading.Thread.Sleep(50);
 				Assert.EndsWith("/sleep", js.isRunning("sleep"));
 				sleep.Kill();
 			}
